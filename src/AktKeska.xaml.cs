@@ -92,6 +92,16 @@ namespace Kompas {
         }
 
         /// <summary>
+        /// údaje z GPS se zobrazují jen u kompasu, na první položce pivotu
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void GPSPivot_SelectionChanged(object sender, SelectionChangedEventArgs e) {
+            aktPoziceTextBlock.Visibility = statusTextBlock.Visibility = rychlostTextBlock.Visibility = nadmorskaVyskaTextBlock.Visibility =
+                GPSPivot.SelectedIndex == 0 ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        /// <summary>
         /// po nahrání stránky
         /// </summary>
         /// <param name="sender"></param>

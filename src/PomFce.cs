@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Device.Location;
 using Microsoft.Xna.Framework;
 
@@ -91,6 +93,15 @@ namespace Kompas
             jednotka /= 1024;
             if (jednotka < 1024) return jednotka + " kB";
             else return (jednotka / 1024) + " MB";
+        }
+
+        /// <summary>
+        /// Collects a sequence, such as a LINQ result, into a new ObservableCollection, so that
+        /// bound lists follow its changes.
+        /// </summary>
+        public static ObservableCollection<T> ToObservable<T>(this IEnumerable<T> kolekce)
+        {
+            return new ObservableCollection<T>(kolekce);
         }
     }
 }
