@@ -140,8 +140,8 @@ namespace Kompas {
             //jinak se první waypoint s odpovídající souřadnicí nastaví jako aktivní
             else {
                 // First throws InvalidOperationException when no waypoint has the active
-                // coordinate, for example after that waypoint was deleted. Only a deleted waypoint
-                // that was not active is covered by the branch above.
+                // coordinate; deleting the active waypoint makes the cache's coordinates active
+                // first, so the branch above covers it.
                 aktivniWaypointGrid.DataContext = App.aktkeska.waypointy.First(x => x.souradnicewaypointu == App.aktkeska.aktivniwaypoint);
             }
         }
@@ -206,9 +206,8 @@ namespace Kompas {
 
                 //azimuty na textové aktualizace UI
                 smerTextBlock.Text = "sever: " + azimutSeverNaMape.ToString("0") + "°";
-                // Math.Abs runs before the modulo, so a negative sum is mirrored, not wrapped: -30
-                // shows as 30, not 330. A sum of 400 shows as 40.
-                azimutTextBlock.Text = "waypoint: " + ((Math.Abs(azimutKeske + azimutSeverNaMape)) % 360).ToString("0") + "°";
+                // The sum is wrapped into 0 to under 360: -30 shows as 330, and 400 as 40.
+                azimutTextBlock.Text = "waypoint: " + (((azimutKeske + azimutSeverNaMape) % 360 + 360) % 360).ToString("0") + "°";
 
                 //aktualizace úhlu, o který je šipka otočena
                 (severPolygon.RenderTransform as RotateTransform).Angle = azimutSeverNaMape;
@@ -373,9 +372,13 @@ namespace Kompas {
                     break;
                 case "Smazat":
                     // The list is saved even when the user cancels. On OK, the deleted item
-                    // disappears from the bound list.
-                    if (MessageBox.Show("chcete opravdu smazat waypoint?", "Smazat waypoint?", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
+                    // disappears from the bound list, and when it was the active target the
+                    // cache's coordinates become active, as on the map.
+                    if (MessageBox.Show("chcete opravdu smazat waypoint?", "Smazat waypoint?", MessageBoxButton.OKCancel) == MessageBoxResult.OK) {
+                        if ((listItem.Content as Waypoint_Class).souradnicewaypointu == App.aktkeska.aktivniwaypoint)
+                            vychoziSouradnice_Click(this, null);
                         App.aktkeska.waypointy.Remove(listItem.Content as Waypoint_Class);
+                    }
                     App.serializujAktSeznam();
                     break;
                 default:

@@ -25,6 +25,7 @@ namespace Kompas
         private ObservableCollection<Keska_Class> kesky = new ObservableCollection<Keska_Class>();
         private Microsoft.Phone.Shell.ProgressIndicator progressIndicator = new Microsoft.Phone.Shell.ProgressIndicator();
         private SeznamKesek_Class vybranySeznam,starySeznam;
+        private string staryNazev;
         private bool bExistuje = false;
         private Pushpin aktPozicePushpin = new Pushpin();
 
@@ -195,9 +196,9 @@ namespace Kompas
 
             string nazevSouboruGPX = adresaTextBox.Text.Substring(adresaTextBox.Text.LastIndexOf("/") + 1);
 
-            // Everything after the first dot must be exactly "gpx". So "abc.gpx" passes, while
-            // "a.b.gpx" and "abc.GPX" are rejected.
-            if (nazevSouboruGPX.Substring(nazevSouboruGPX.IndexOf('.') + 1) != "gpx") { MessageBox.Show("zadejte cestu k souboru gpx", "Chyba!", MessageBoxButton.OK); return; }
+            // Everything after the last dot must be exactly "gpx". So "abc.gpx" and "a.b.gpx" pass,
+            // while "abc.GPX" is rejected.
+            if (nazevSouboruGPX.Substring(nazevSouboruGPX.LastIndexOf('.') + 1) != "gpx") { MessageBox.Show("zadejte cestu k souboru gpx", "Chyba!", MessageBoxButton.OK); return; }
 
             if (seznamyListBox.Items != null)
             {
@@ -244,6 +245,8 @@ namespace Kompas
                     // The list name comes from the download location, e.g.
                     // "shared/transfers/abc.gpx" gives "abc".
                     string nazev = pozadavek.DownloadLocation.OriginalString.Substring(pozadavek.DownloadLocation.OriginalString.LastIndexOf("/") + 1).Replace(".gpx", "");
+                    // The import fills a new list, not the one last opened.
+                    App.aktSeznam = new SeznamKesek_Class();
                     if (bExistuje)
                     {
                         // The suffix is not zero-padded: 14:05:09 gives "abc_(14-5-9)". Two
@@ -291,11 +294,12 @@ namespace Kompas
                         stavNapisTextBlock.Text = "Staženo!";
                         importujButton.IsEnabled = true;
                         App.aktSeznam.kesky = vyparsujGPX(e.Request.DownloadLocation.OriginalString);
-                        // Parsing failed. The request is left in the transfer queue here.
-                        if (App.aktSeznam.kesky == null) return;
+                        // Parsing failed. The request leaves the transfer queue, so that the address
+                        // can be imported again.
+                        if (App.aktSeznam.kesky == null) { BackgroundTransferService.Remove(e.Request); return; }
 
                         // Each count is written only when at least one cache of that type exists.
-                        // Otherwise the field keeps the value it already had on App.aktSeznam.
+                        // Otherwise the new list keeps its count of zero.
                         if (App.aktSeznam.kesky.Any(x => x.typkesky == "Traditional Cache"))
                             App.aktSeznam.tradicnicache = (uint)App.aktSeznam.kesky.Count(x => x.typkesky == "Traditional Cache");
                         if (App.aktSeznam.kesky.Any(x => x.typkesky == "Multi-cache"))
@@ -454,6 +458,8 @@ namespace Kompas
                     prejmenujBorder.Visibility = Visibility.Visible;
                     prejmenujTmaStackPanel.Visibility = Visibility.Visible;
                     starySeznam = vybranySeznam;
+                    // The binding renames the same object, so the old name is kept for its file.
+                    staryNazev = vybranySeznam.nazev;
                     prejmenujBorder.DataContext = vybranySeznam;
                     break;
                 case "Smazat":
@@ -499,7 +505,7 @@ namespace Kompas
             {
                 using (IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication())
                 {
-                    string cesta = "kesky/" + starySeznam.nazev + ".xml";
+                    string cesta = "kesky/" + staryNazev + ".xml";
                     if (storage.FileExists(cesta))
                     {
                         storage.DeleteFile(cesta);

@@ -74,13 +74,11 @@ namespace Kompas
             Double lon1 = MathHelper.ToRadians((Single)pozice1.Longitude);
             Double lat2 = MathHelper.ToRadians((Single)pozice2.Latitude);
             Double lon2 = MathHelper.ToRadians((Single)pozice2.Longitude);
-            // Atan2 returns between -π and π, so the modulo leaves the value unchanged and the
-            // result can be negative.
+            // Atan2 returns between -π and π, so the modulo leaves the value unchanged and it can
+            // be negative here.
             Double azimut = MathHelper.ToDegrees((Single)(Math.Atan2(Math.Sin(lon2 - lon1) * Math.Cos(lat2), Math.Cos(lat1) * Math.Sin(lat2) - Math.Sin(lat1) * Math.Cos(lat2) * Math.Cos(lon2 - lon1)) % (2 * Math.PI)));
-            // Adds 360 only when the target is at or south of and at or west of the start. Other
-            // negative results are returned unchanged.
-            if (pozice1.Latitude >= pozice2.Latitude && pozice1.Longitude >= pozice2.Longitude) return azimut + 360;
-            else return azimut;
+            // Shifted into 0 to under 360 degrees, whichever quadrant the target lies in.
+            return (azimut + 360) % 360;
         }
 
         /// <summary>

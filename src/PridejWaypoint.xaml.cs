@@ -130,6 +130,9 @@ namespace Kompas
                 waypoint.nazevwaypointu = waypointJmenoTextBox.Text;
                 waypoint.popiswaypointu = waypointPopisTextBox.Text;
                 waypoint.souradnicewaypointu = new GeoCoordinate(souradniceSirky, souradniceDelky);
+                // The code is unique among the cache's waypoints, so edit and delete find it; like
+                // the GPX codes it ends in the cache code's suffix, e.g. "011BBBB" for "GC1BBBB".
+                waypoint.kodwaypointu = Enumerable.Range(1, App.aktkeska.waypointy.Count + 1).Select(i => i.ToString("00") + App.aktkeska.gckod.Substring(2)).First(k => !App.aktkeska.waypointy.Any(x => x.kodwaypointu == k));
                 App.aktkeska.waypointy.Add(waypoint);
             }
             else
