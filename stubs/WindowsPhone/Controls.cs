@@ -33,10 +33,7 @@ namespace System.Windows.Controls
             set { content = value; Adopt(value); }
         }
 
-        internal override IEnumerable<FrameworkElement> LogicalChildren()
-        {
-            if (content is FrameworkElement element) yield return element;
-        }
+        internal override IEnumerable<FrameworkElement> LogicalChildren() => Only(content);
     }
 
     // Children of a panel or a map: each added element gets the owner as its parent.
@@ -76,10 +73,7 @@ namespace System.Windows.Controls
             set { child = value; Adopt(value); }
         }
 
-        internal override IEnumerable<FrameworkElement> LogicalChildren()
-        {
-            if (child is FrameworkElement element) yield return element;
-        }
+        internal override IEnumerable<FrameworkElement> LogicalChildren() => Only(child);
     }
 
     public class TextBlock : FrameworkElement
@@ -275,7 +269,7 @@ namespace System.Windows.Controls
             set { visual = value; Adopt(value); }
         }
 
-        internal override IEnumerable<FrameworkElement> LogicalChildren() => visual != null ? new[] { visual } : base.LogicalChildren();
+        internal override IEnumerable<FrameworkElement> LogicalChildren() => visual != null ? Only(visual) : base.LogicalChildren();
     }
 }
 

@@ -72,6 +72,11 @@ namespace System.Windows
 
         internal virtual IEnumerable<FrameworkElement> LogicalChildren() { yield break; }
 
+        internal static IEnumerable<FrameworkElement> Only(object child)
+        {
+            if (child is FrameworkElement element) yield return element;
+        }
+
         internal void Adopt(object child)
         {
             if (!(child is FrameworkElement element)) return;
