@@ -139,7 +139,7 @@ namespace System.Windows.Controls
         }
     }
 
-    public enum ScrollBarVisibility { Disabled, Auto, Hidden, Visible }
+    public enum ScrollBarVisibility { Disabled }
 
     public class ScrollViewer : ContentControl
     {
@@ -282,24 +282,20 @@ namespace System.Windows.Shapes
 
 namespace System.Windows.Media
 {
-    public struct Color
-    {
-        public byte A, R, G, B;
-        public static Color FromArgb(byte a, byte r, byte g, byte b) => new Color { A = a, R = r, G = g, B = b };
-    }
+    public struct Color { }
 
     public static class Colors
     {
-        public static Color Red => Color.FromArgb(255, 255, 0, 0);
-        public static Color White => Color.FromArgb(255, 255, 255, 255);
+        public static Color Red => new Color();
+        public static Color White => new Color();
     }
 
     public class Brush : DependencyObject { }
 
+    // Nothing is drawn: the colour is not kept.
     public class SolidColorBrush : Brush
     {
-        public SolidColorBrush(Color color) { Color = color; }
-        public Color Color { get; set; }
+        public SolidColorBrush(Color color) { }
     }
 
     public class Transform : DependencyObject { }
@@ -343,17 +339,9 @@ namespace System.Windows.Input
 
 namespace System.Windows.Navigation
 {
-    public class NavigationEventArgs : EventArgs
-    {
-        internal NavigationEventArgs(Uri uri) { Uri = uri; }
-        public Uri Uri { get; }
-    }
+    public class NavigationEventArgs : EventArgs { }
 
-    public class NavigationFailedEventArgs : EventArgs
-    {
-        public Exception Exception { get; }
-        public bool Handled { get; set; }
-    }
+    public class NavigationFailedEventArgs : EventArgs { }
 
     public sealed class NavigationService
     {

@@ -31,7 +31,6 @@ namespace System.Device.Location
         public double Longitude { get; set; } = double.NaN;
         public double Altitude { get; set; } = double.NaN;
         public double HorizontalAccuracy { get; set; } = double.NaN;
-        public double VerticalAccuracy { get; set; } = double.NaN;
         public double Speed { get; set; } = double.NaN;
         public double Course { get; set; } = double.NaN;
         public bool IsUnknown => Equals(Unknown);
@@ -54,14 +53,8 @@ namespace System.Device.Location
 
     public class GeoPosition<T>
     {
-        public GeoPosition(DateTimeOffset timestamp, T position)
-        {
-            Timestamp = timestamp;
-            Location = position;
-        }
-
-        public DateTimeOffset Timestamp { get; set; }
-        public T Location { get; set; }
+        public GeoPosition(T position) { Location = position; }
+        public T Location { get; }
     }
 
     public class GeoPositionChangedEventArgs<T> : EventArgs
@@ -92,7 +85,7 @@ namespace System.Device.Location
 
         public GeoPositionAccuracy DesiredAccuracy { get; }
         public double MovementThreshold { get; set; }
-        public GeoPosition<GeoCoordinate> Position { get; private set; } = new GeoPosition<GeoCoordinate>(DateTimeOffset.MinValue, GeoCoordinate.Unknown);
+        public GeoPosition<GeoCoordinate> Position { get; private set; } = new GeoPosition<GeoCoordinate>(GeoCoordinate.Unknown);
         public GeoPositionStatus Status { get; private set; } = GeoPositionStatus.NoData;
         public event EventHandler<GeoPositionStatusChangedEventArgs> StatusChanged;
         public event EventHandler<GeoPositionChangedEventArgs<GeoCoordinate>> PositionChanged;
@@ -122,7 +115,7 @@ namespace System.Device.Location
             }
             if (reported != null && Status == GeoPositionStatus.Ready && reported.GetDistanceTo(fix) < MovementThreshold) return;
             reported = fix;
-            Position = new GeoPosition<GeoCoordinate>(DateTimeOffset.Now, fix);
+            Position = new GeoPosition<GeoCoordinate>(fix);
             if (Status != GeoPositionStatus.Ready) Report(GeoPositionStatus.Ready);
             PositionChanged?.Invoke(this, new GeoPositionChangedEventArgs<GeoCoordinate>(Position));
         }

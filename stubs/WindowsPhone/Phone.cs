@@ -56,12 +56,12 @@ namespace Microsoft.Phone.Controls
             page.NavigationContext = new NavigationContext(parts.Length > 1 ? parts[1] : "");
             page.NavigationService = new NavigationService(this);
             if (Page != null) backStack.Push(Page);
-            Show(page, source);
+            Show(page);
         }
 
-        void Show(PhoneApplicationPage page, Uri source)
+        void Show(PhoneApplicationPage page)
         {
-            var e = new NavigationEventArgs(source);
+            var e = new NavigationEventArgs();
             Content = page;
             page.NavigatedTo(e);
             page.RaiseLoaded();
@@ -72,7 +72,7 @@ namespace Microsoft.Phone.Controls
         internal void Back()
         {
             if (backStack.Count == 0) PhoneHost.Close();
-            else Show(backStack.Pop(), null);
+            else Show(backStack.Pop());
         }
 
         internal void BackKey()
@@ -82,7 +82,7 @@ namespace Microsoft.Phone.Controls
             if (!e.Cancel) Back();
         }
 
-        internal void Reenter() => Show(Page, null);
+        internal void Reenter() => Show(Page);
     }
 
     public class TransitionFrame : PhoneApplicationFrame { }
@@ -235,9 +235,7 @@ namespace Microsoft.Phone.Controls.Maps
 
     public struct PositionOrigin
     {
-        public static readonly PositionOrigin Center = new PositionOrigin { X = 0.5, Y = 0.5 };
-        public double X { get; set; }
-        public double Y { get; set; }
+        public static readonly PositionOrigin Center = new PositionOrigin();
     }
 
     public class Pushpin : ContentControl
@@ -261,19 +259,12 @@ namespace Microsoft.Phone.Controls.Maps
 
     public class LocationRect
     {
-        public double North { get; set; }
-        public double South { get; set; }
-        public double East { get; set; }
-        public double West { get; set; }
-        public GeoCoordinate Center => new GeoCoordinate((North + South) / 2, (East + West) / 2);
+        internal GeoCoordinate Center;
 
-        // The bounds of the points.
+        // The bounds of the points, kept as their centre.
         public static LocationRect CreateLocationRect(IEnumerable<GeoCoordinate> locations) => new LocationRect
         {
-            North = locations.Max(l => l.Latitude),
-            South = locations.Min(l => l.Latitude),
-            East = locations.Max(l => l.Longitude),
-            West = locations.Min(l => l.Longitude)
+            Center = new GeoCoordinate((locations.Max(l => l.Latitude) + locations.Min(l => l.Latitude)) / 2, (locations.Max(l => l.Longitude) + locations.Min(l => l.Longitude)) / 2)
         };
     }
 }
@@ -365,7 +356,7 @@ namespace Microsoft.Phone.BackgroundTransfer
 {
     public enum TransferStatus { None, Transferring, Waiting, Paused, Completed }
 
-    public enum TransferPreferences { None, AllowCellular, AllowBattery, AllowCellularAndBattery }
+    public enum TransferPreferences { None, AllowCellularAndBattery }
 
     public class BackgroundTransferEventArgs : EventArgs
     {

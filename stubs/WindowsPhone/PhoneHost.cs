@@ -66,7 +66,7 @@ namespace Microsoft.Phone
             catch (Exception e)
             {
                 if (e is TargetInvocationException && e.InnerException != null) e = e.InnerException;
-                if (Application.Current?.Handles(e) != true)
+                if (Application.Current?.Handles() != true)
                 {
                     Crash = e;
                     Closed = true;

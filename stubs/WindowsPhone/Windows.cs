@@ -52,7 +52,7 @@ namespace System.Windows
         public double Height { get; set; } = double.NaN;
         public Style Style { get; set; }
         public DependencyObject Parent { get; private set; }
-        public ResourceDictionary Resources { get => resources ??= new ResourceDictionary(); set => resources = value; }
+        public ResourceDictionary Resources => resources ??= new ResourceDictionary();
         public event RoutedEventHandler Loaded;
 
         // An element without a DataContext of its own takes its parent's.
@@ -115,7 +115,7 @@ namespace System.Windows
         public Application()
         {
             Current = this;
-            Resources.Add("PhoneAccentBrush", new SolidColorBrush(Color.FromArgb(255, 27, 161, 226)));
+            Resources.Add("PhoneAccentBrush", new SolidColorBrush(new Color()));
         }
 
         public static Application Current { get; private set; }
@@ -127,9 +127,9 @@ namespace System.Windows
 
         public static void LoadComponent(object component, Uri resourceLocator) => XamlReader.Load(component, resourceLocator);
 
-        internal bool Handles(Exception exception)
+        internal bool Handles()
         {
-            var e = new ApplicationUnhandledExceptionEventArgs(exception);
+            var e = new ApplicationUnhandledExceptionEventArgs();
             UnhandledException?.Invoke(this, e);
             return e.Handled;
         }
@@ -137,8 +137,6 @@ namespace System.Windows
 
     public class ApplicationUnhandledExceptionEventArgs : EventArgs
     {
-        public ApplicationUnhandledExceptionEventArgs(Exception exception) { ExceptionObject = exception; }
-        public Exception ExceptionObject { get; }
         public bool Handled { get; set; }
     }
 
