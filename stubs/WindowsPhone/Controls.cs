@@ -203,18 +203,9 @@ namespace System.Windows.Controls
         internal virtual void Generate()
         {
             if (filling) return;
-            Containers = Items.Select(item =>
-            {
-                if (!(item is FrameworkElement container))
-                {
-                    var listBoxItem = new ListBoxItem { Content = item, DataContext = item };
-                    container = listBoxItem;
-                    Adopt(container);
-                    if (itemTemplate != null) listBoxItem.Visual = (FrameworkElement)itemTemplate.LoadContent();
-                }
-                else Adopt(container);
-                return container;
-            }).ToList();
+            Containers = Items.Select(item => item as FrameworkElement
+                ?? new ListBoxItem { Content = item, DataContext = item, Visual = (FrameworkElement)itemTemplate?.LoadContent() }).ToList();
+            foreach (FrameworkElement container in Containers) Adopt(container);
         }
 
         internal override IEnumerable<FrameworkElement> LogicalChildren() => Containers;
