@@ -295,8 +295,8 @@ namespace Kompas
                         importujButton.IsEnabled = true;
                         App.aktSeznam.kesky = vyparsujGPX(e.Request.DownloadLocation.OriginalString);
                         // Parsing failed. The request leaves the transfer queue, so that the address
-                        // can be imported again.
-                        if (App.aktSeznam.kesky == null) { BackgroundTransferService.Remove(e.Request); return; }
+                        // can be imported again; a cancelled request has left it already.
+                        if (App.aktSeznam.kesky == null) { try { BackgroundTransferService.Remove(e.Request); } catch (Exception ex) { } return; }
 
                         // Each count is written only when at least one cache of that type exists.
                         // Otherwise the new list keeps its count of zero.
@@ -378,7 +378,7 @@ namespace Kompas
                 {
                     if (úložiště.DirectoryExists("kesky"))
                     {
-                        if (úložiště.GetFileNames("kesky/*") != null) nenalezenyTextBlock.Visibility = Visibility.Collapsed;
+                        if (úložiště.GetFileNames("kesky/*").Length > 0) nenalezenyTextBlock.Visibility = Visibility.Collapsed;
                         else nenalezenyTextBlock.Visibility = Visibility.Visible;
 
                         foreach(string soubor in úložiště.GetFileNames("kesky/*"))
@@ -495,6 +495,8 @@ namespace Kompas
 
         private void prejmenujButton_Click(object sender, RoutedEventArgs e)
         {
+            // An unchanged name has nothing to rename: its file stays.
+            if (vybranySeznam.nazev == staryNazev) { zavriDetaily_Tap(this, null); return; }
             // The renamed list is written under its new name before the old file is deleted, so a
             // failure during the delete does not lose the data.
             App.aktSeznam = vybranySeznam;
@@ -517,15 +519,17 @@ namespace Kompas
             {
                 MessageBox.Show("nepodařilo se smazat seznam", "Ouha!", MessageBoxButton.OK);
             }
+            staryNazev = vybranySeznam.nazev;
             zavriDetaily_Tap(this, null);
         }
 
         private void zavriDetaily_Tap(object sender, System.Windows.Input.GestureEventArgs e)
         {
             // Both panels are hidden together; the overlay is closed only while the rename panel
-            // is visible.
+            // is visible. A list that was not renamed gets back the name its file has.
             if (prejmenujBorder.Visibility == Visibility.Visible)
             {
+                vybranySeznam.nazev = staryNazev;
                 prejmenujBorder.Visibility = Visibility.Collapsed;
                 prejmenujTmaStackPanel.Visibility = Visibility.Collapsed;
             }

@@ -105,7 +105,8 @@ namespace Kompas.Tests
 
     /// <summary>
     /// Serves the test list over HTTP on 127.0.0.1, on a free port: any *.gpx name gives Data/praha.gpx,
-    /// but nenalezeno.gpx is a 404, rozbity.gpx isn't GPX and pomalu.gpx comes after two seconds.
+    /// but nenalezeno.gpx is a 404, rozbity.gpx isn't GPX, pomalu.gpx comes after two seconds and
+    /// prerusene.gpx sends its first bytes, then the rest after two seconds.
     /// </summary>
     static class Server
     {
@@ -142,7 +143,13 @@ namespace Kompas.Tests
                 {
                     byte[] obsah = soubor == "rozbity.gpx" ? Encoding.UTF8.GetBytes("<gpx>") : File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Data", "praha.gpx"));
                     pozadavek.Response.ContentLength64 = obsah.Length;
-                    await pozadavek.Response.OutputStream.WriteAsync(obsah);
+                    int zacatek = 0;
+                    if (soubor == "prerusene.gpx")
+                    {
+                        await pozadavek.Response.OutputStream.WriteAsync(obsah, 0, zacatek = 100);
+                        await Task.Delay(2000);
+                    }
+                    await pozadavek.Response.OutputStream.WriteAsync(obsah, zacatek, obsah.Length - zacatek);
                 }
                 pozadavek.Response.Close();
             }

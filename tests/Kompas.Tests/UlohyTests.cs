@@ -67,6 +67,10 @@ namespace Kompas.Tests
             Assert.Contains("nějaký zádrhel při parsování dat z gpx", t.Importuj("rozbity"));
             t.Udelej("type adresaTextBox " + Server.Adresa + "pomalu.gpx", "tap importujButton", "tap zrusButton");
             Assert.Contains("stavNapisTextBlock: Stahování zrušeno", t.CekejNa("Stahování zrušeno"));
+            t.Udelej("type adresaTextBox " + Server.Adresa + "prerusene.gpx", "tap importujButton");
+            t.CekejNa("kB/5 kB");
+            Assert.Contains("nějaký zádrhel při parsování dat z gpx", t.Udelej("tap zrusButton", "wait 0.5"));
+            Assert.False(t.Zavrena);
         }
 
         [Fact]
@@ -74,6 +78,8 @@ namespace Kompas.Tests
         {
             Telefon t = Telefon.Zapni();
             t.Importuj();
+            t.Udelej("hold seznamyListBox 0 Přejmenovat", "tap prejmenujButton");
+            Assert.True(Telefon.Existuje("kesky/praha.xml"));
             t.Udelej("hold seznamyListBox 0 Přejmenovat", "type prejmenujTextBox brno", "tap prejmenujButton");
             Assert.Contains("[0] brno ", t.Obrazovka);
             Assert.DoesNotContain("[1]", t.Obrazovka);
@@ -94,6 +100,7 @@ namespace Kompas.Tests
             Assert.Contains("Smazat seznam?", t.Udelej("hold seznamyListBox 0 Smazat"));
             Assert.DoesNotContain("[0] praha", t.Obrazovka);
             Assert.False(Telefon.Existuje("kesky/praha.xml"));
+            Assert.Contains("nenalezenyTextBlock: žádné seznamy kešek", t.Obrazovka);
         }
 
         [Fact]
@@ -322,8 +329,9 @@ namespace Kompas.Tests
         {
             Telefon t = Telefon.Zapni("cancel\nok\nok");
             t.Importuj();
-            t.Udelej("hold seznamyListBox 0 Přejmenovat", "back");
+            t.Udelej("hold seznamyListBox 0 Přejmenovat", "type prejmenujTextBox brno", "back");
             Assert.DoesNotContain("prejmenujButton", t.Obrazovka);
+            Assert.Contains("[0] praha ", t.Obrazovka);
             Assert.Contains("Ukončit aplikaci? chcete opravdu ukončit aplikaci?", t.Udelej("back"));
             Assert.Equal("MainPage", t.Stranka.GetType().Name);
             t.OtevriKesku(Hrad);
