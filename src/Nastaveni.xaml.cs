@@ -163,7 +163,7 @@ namespace Kompas
         }
 
         private string _stav;
-        private System.Device.Location.GeoCoordinate _pozice;
+        private System.Device.Location.GeoCoordinate _pozice = System.Device.Location.GeoCoordinate.Unknown;
 
 
         // Declare the items of the public property.
@@ -207,7 +207,7 @@ namespace Kompas
         {
             get
             {
-                if (pozice != null) return PomFce.StupneNaStupneMinuty(pozice.Latitude, pozice.Longitude);
+                if (!pozice.IsUnknown) return PomFce.StupneNaStupneMinuty(pozice.Latitude, pozice.Longitude);
                 else return "neznámá";
             }
         }

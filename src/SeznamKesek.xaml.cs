@@ -110,7 +110,7 @@ namespace Kompas
             statusTextBlock.DataContext = App.aktPozice;
 
             //vypočti vzdálenost
-            if (App.aktPozice != null && App.aktPozice.pozice.Latitude != 0 && App.aktPozice.pozice.Longitude != 0)
+            if (!App.aktPozice.pozice.IsUnknown && App.aktPozice.pozice.Latitude != 0 && App.aktPozice.pozice.Longitude != 0)
             {
                 foreach (Keska_Class item in App.aktSeznam.kesky)
                 {

@@ -168,7 +168,7 @@ namespace Phone
             return false;
         }
 
-        static string Where(GeoCoordinate g) => g == null ? "-" : g.Latitude.ToString("0.00000", Invariant) + ", " + g.Longitude.ToString("0.00000", Invariant);
+        static string Where(GeoCoordinate g) => g == null || g.IsUnknown ? "-" : g.Latitude.ToString("0.00000", Invariant) + ", " + g.Longitude.ToString("0.00000", Invariant);
 
         // What an element shows, or null.
         static string Shows(FrameworkElement e) => e switch

@@ -106,9 +106,13 @@ namespace Kompas.Tests
         [Fact]
         public void U06_OtevreniSeznamu_KeskyZalozkyAVzdalenostiIBezGps()
         {
-            Telefon t = Telefon.Zapni("ok");
-            t.Importuj();
-            t.Udelej("gps off");
+            Telefon t = Telefon.Zapni("ok\nok");
+            t.Udelej("type adresaTextBox " + Server.Adresa + "praha.gpx", "tap importujButton");
+            t.CekejNa("importujButton: (importovat)\n");
+            Assert.Contains("== PridejWaypoint ==", t.Udelej("tap seznamyListBox 0", "tap seznamVsechKesekListBox 0", "bar mapa", "bar přidat waypoint"));
+            Assert.Equal(0, App.aktSeznam.kesky[0].vzdalenost);
+            Assert.Contains("aktualniPoziceTextBlock: neznámá", t.Udelej("back", "back", "back", "back"));
+            t.Udelej("gps 50.08 14.42 10", "gps off");
             string obrazovka = t.Udelej("tap seznamyListBox 0");
             Assert.Contains("GPS zakázana! chcete použít poslední známou pozici?", obrazovka);
             Assert.Contains("seznamKesekPivot: [vše (4)] | tradiční (1) | multi (1) | unknown (1) | earth (1)", obrazovka);
