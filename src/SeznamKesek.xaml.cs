@@ -158,10 +158,18 @@ namespace Kompas
 
             seznamVsechKesekListBox.ItemsSource = App.aktSeznam.kesky;
             // Marks every type tab as stale, because each one holds a query over the collection
-            // that was just replaced; a tab is rebuilt only when it is next selected.
+            // that was just replaced; the selected tab is rebuilt now, the others when selected.
             this.bZmenaT = this.bZmenaM = this.bZmenaU = this.bZmenaE = true;
+            seznamKesekPivot_SelectionChanged(seznamKesekPivot, null);
 
             progressIndicator.IsVisible = false;
+        }
+
+        protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
+        {
+            // Leaving the list gives it back the found caches that the menu hid.
+            if ((this.ApplicationBar.MenuItems[0] as ApplicationBarMenuItem).Text == "zobraz nalezené kešky")
+                App.aktSeznam.kesky = starySeznam;
         }
 
         private void seznamKesekPivot_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -254,9 +262,10 @@ namespace Kompas
             }
 
             seznamVsechKesekListBox.ItemsSource = App.aktSeznam.kesky;
-            // The collection was replaced, so each type tab must rebuild its query on the next
-            // selection.
+            // The collection was replaced, so the selected type tab rebuilds its query now and
+            // each other one on its next selection.
             this.bZmenaT = this.bZmenaM = this.bZmenaU = this.bZmenaE = true;
+            seznamKesekPivot_SelectionChanged(seznamKesekPivot, null);
             progressIndicator.IsVisible = false;
         }
     }

@@ -140,11 +140,13 @@ namespace Kompas.Tests
         {
             Telefon t = Telefon.Zapni();
             t.Importuj();
-            t.Udelej("tap seznamyListBox 0");
+            t.Udelej("tap seznamyListBox 0", "tap seznamKesekPivot 1");
             string skryte = t.Udelej("bar skryj nalezené kešky");
             Assert.DoesNotContain("Orloj", skryte);
             Assert.Contains("zobraz nalezené kešky", skryte);
             Assert.Contains("Orloj", t.Udelej("bar zobraz nalezené kešky"));
+            t.Udelej("bar skryj nalezené kešky", "back");
+            Assert.Contains("vše (4)", t.Udelej("tap seznamyListBox 0"));
         }
 
         [Fact]
