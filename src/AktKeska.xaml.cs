@@ -86,6 +86,8 @@ namespace Kompas {
             logListBox.DataContext = App.aktkeska.logy;
             waypointyListBox.ItemsSource = App.aktkeska.waypointy;
             aktPoziceTextBlock.DataContext = statusTextBlock.DataContext = rychlostTextBlock.DataContext = nadmorskaVyskaTextBlock.DataContext = App.aktPozice;             
+            // The menu item offers the opposite of the cache's flag, as nalezenaMenuItem_Click sets it.
+            (this.ApplicationBar.MenuItems[2] as ApplicationBarMenuItem).Text = App.aktkeska.nalezena ? "označit za nenalezenou" : "označit za nalezenou";
             //Spuštění časovače
             if (!App.aktPozice.pozice.IsUnknown)
                 casovacUI.Start();           

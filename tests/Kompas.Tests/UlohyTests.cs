@@ -200,6 +200,7 @@ namespace Kompas.Tests
             Assert.True(Praha.kesky.Single(k => k.gckod == "GC1BBBB").nalezena);
             Assert.Contains("| označit za nalezenou |", t.Udelej("bar označit za nenalezenou"));
             Assert.False(Praha.kesky.Single(k => k.gckod == "GC1BBBB").nalezena);
+            Assert.Contains("| označit za nenalezenou |", t.Udelej("back", "tap seznamVsechKesekListBox " + Orloj));
         }
 
         [Fact]
