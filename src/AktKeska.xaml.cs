@@ -94,6 +94,14 @@ namespace Kompas {
         }
 
         /// <summary>
+        /// odchod z této stránky: fixy bere stránka, která je zobrazena
+        /// </summary>
+        /// <param name="e"></param>
+        protected override void OnNavigatedFrom(NavigationEventArgs e) {
+            casovacUI.Stop();
+        }
+
+        /// <summary>
         /// údaje z GPS se zobrazují jen u kompasu, na první položce pivotu
         /// </summary>
         /// <param name="sender"></param>
@@ -162,6 +170,8 @@ namespace Kompas {
                 // set. The flag is cleared afterwards, so a tick with no change does no work.
                 App.aktkeska.vzdalenost = App.aktkeska.aktivniwaypoint.GetDistanceTo(App.aktPozice.pozice);
                 App.aktkeska.azimut = PomFce.VypoctiAzimut(App.aktkeska.aktivniwaypoint, App.aktPozice.pozice);
+                // The active-target panel may hold the cache's own coordinates, which are in no list.
+                (aktivniWaypointGrid.DataContext as Waypoint_Class).vzdalenost = App.aktkeska.vzdalenost;
                 foreach (Waypoint_Class wp in App.aktkeska.waypointy) {
                     wp.vzdalenost = wp.souradnicewaypointu.GetDistanceTo(App.aktPozice.pozice);
                     wp.azimut = PomFce.VypoctiAzimut(wp.souradnicewaypointu, App.aktPozice.pozice);
@@ -301,6 +311,8 @@ namespace Kompas {
             // The active waypoint is compared by coordinate, which is how onLoaded later tells the
             // start point from the listed waypoints.
             App.aktkeska.aktivniwaypoint = App.aktkeska.souradnice;
+            //Aktualizace vzdálenosti
+            App.ZmenaNastala = true;
             (this.ApplicationBar.Buttons[1] as ApplicationBarIconButton).IsEnabled = false;
         }
 
@@ -365,6 +377,7 @@ namespace Kompas {
                 case "Nastavit jako aktivní":
                     aktivniWaypointGrid.DataContext = (listItem.Content as Waypoint_Class);
                     App.aktkeska.aktivniwaypoint = (listItem.Content as Waypoint_Class).souradnicewaypointu;
+                    App.ZmenaNastala = true;
                     (this.ApplicationBar.Buttons[1] as ApplicationBarIconButton).IsEnabled = true;
                     break;
                 case "Upravit":

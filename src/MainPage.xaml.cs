@@ -96,6 +96,11 @@ namespace Kompas
                 }
             }
         }
+        protected override void OnNavigatedFrom(System.Windows.Navigation.NavigationEventArgs e)
+        {
+            // The page on screen takes the fixes, so the timer runs only while this page is shown.
+            casovacUI.Stop();
+        }
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
         {
             // While the rename panel is open, Back closes it instead of asking to leave the app.

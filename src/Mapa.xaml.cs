@@ -94,6 +94,12 @@ namespace Kompas
 
         }
 
+        protected override void OnNavigatedFrom(System.Windows.Navigation.NavigationEventArgs e)
+        {
+            // The page on screen takes the fixes, so the timer runs only while the map is shown.
+            casovacUI.Stop();
+        }
+
         protected override void OnNavigatedTo(System.Windows.Navigation.NavigationEventArgs e)
         {
             detailyStackPanel.Visibility = System.Windows.Visibility.Collapsed;
@@ -396,6 +402,7 @@ namespace Kompas
             // A pushpin's location becomes the active waypoint, which is why waypoints are
             // identified by coordinates.
             App.aktkeska.aktivniwaypoint = (sender as Pushpin).Location;
+            App.ZmenaNastala = true;
             vypisDetailyAktivnihoWaypointu();
         }
 
@@ -480,6 +487,7 @@ namespace Kompas
                         // redrawn.
                         if (wpt.souradnicewaypointu == App.aktkeska.aktivniwaypoint)
                             App.aktkeska.aktivniwaypoint = App.aktkeska.souradnice;
+                        App.ZmenaNastala = true;
 
                         App.aktkeska.waypointy.Remove(wpt);
                         App.serializujAktSeznam();

@@ -144,6 +144,8 @@ namespace Kompas
                     App.aktkeska.aktivniwaypoint = new GeoCoordinate(souradniceSirky, souradniceDelky);
             }
 
+            // The page shown next updates the distances at its timer's next tick.
+            App.ZmenaNastala = true;
             // Every save writes the whole current list to storage.
             App.serializujAktSeznam();
             if (NavigationService.CanGoBack)

@@ -415,6 +415,8 @@ namespace System.Windows.Threading
             if (!timers.Contains(this)) timers.Add(this);
         }
 
+        public void Stop() => Deployment.Current.Dispatcher.Timers.Remove(this);
+
         internal void RaiseTick()
         {
             Due += (long)Interval.TotalMilliseconds;

@@ -55,7 +55,7 @@ namespace Microsoft.Phone.Controls
             var page = (PhoneApplicationPage)Activator.CreateInstance(app.GetType((string)xaml.Attribute(XamlReader.X + "Class"), true));
             page.NavigationContext = new NavigationContext(parts.Length > 1 ? parts[1] : "");
             page.NavigationService = new NavigationService(this);
-            if (Page != null) backStack.Push(Page);
+            if (Page != null) { Page.NavigatedFrom(new NavigationEventArgs()); backStack.Push(Page); }
             Show(page);
         }
 
@@ -71,6 +71,7 @@ namespace Microsoft.Phone.Controls
         // Back returns to the same page instance; from the first page it leaves the app.
         internal void Back()
         {
+            Page.NavigatedFrom(new NavigationEventArgs());
             if (backStack.Count == 0) PhoneHost.Close();
             else Show(backStack.Pop());
         }
@@ -96,9 +97,11 @@ namespace Microsoft.Phone.Controls
         public NavigationContext NavigationContext { get; internal set; }
 
         protected virtual void OnNavigatedTo(NavigationEventArgs e) { }
+        protected virtual void OnNavigatedFrom(NavigationEventArgs e) { }
         protected virtual void OnBackKeyPress(CancelEventArgs e) { }
 
         internal void NavigatedTo(NavigationEventArgs e) => OnNavigatedTo(e);
+        internal void NavigatedFrom(NavigationEventArgs e) => OnNavigatedFrom(e);
         internal void BackKeyPress(CancelEventArgs e) => OnBackKeyPress(e);
     }
 

@@ -209,12 +209,16 @@ namespace Kompas.Tests
             Telefon t = Telefon.Zapni();
             t.Importuj();
             t.OtevriKesku(Hrad);
-            string aktivni = t.Udelej("tap GPSPivot 4", "hold waypointyListBox 0 Nastavit jako aktivní", "tap GPSPivot 0", "gps 50.0915 14.4015 5", "wait 0.5");
-            Assert.Contains("Parkoviště\nN50° 5.460', E14° 24.060'", aktivni);
+            string aktivni = t.Udelej("wait 0.5", "tap GPSPivot 4", "hold waypointyListBox 0 Nastavit jako aktivní", "tap GPSPivot 0", "wait 0.5");
+            Assert.Contains("Parkoviště\nN50° 5.460', E14° 24.060'\n1.83 km", aktivni);
+            Assert.Equal("1.83 km", t.Prvek<TextBlock>("vzdalenostTextBlock").Text);
+            t.Udelej("gps 50.0915 14.4015 5", "wait 0.5");
             Assert.Equal("66 m", t.Prvek<TextBlock>("vzdalenostTextBlock").Text);
-            string vychozi = t.Udelej("bar výchozí");
+            string vychozi = t.Udelej("bar výchozí", "wait 0.5");
             Assert.Contains("Výchozí souřadnice\nN50° 5.400', E14° 24.000'", vychozi);
             Assert.Contains("výchozí (disabled)", vychozi);
+            Assert.Equal("198 m", t.Prvek<TextBlock>("vzdalenostTextBlock").Text);
+            Assert.Contains("Výchozí souřadnice\nN50° 5.400', E14° 24.000'\n121 m", t.Udelej("gps 50.0905 14.4015 5", "wait 0.5"));
             Assert.Equal(App.aktkeska.souradnice, App.aktkeska.aktivniwaypoint);
         }
 
@@ -257,10 +261,11 @@ namespace Kompas.Tests
             Telefon t = Telefon.Zapni();
             t.Importuj();
             t.OtevriKesku(Hrad);
-            string uprava = t.Udelej("tap GPSPivot 4", "hold waypointyListBox 0 Nastavit jako aktivní", "hold waypointyListBox 0 Upravit");
+            string uprava = t.Udelej("tap GPSPivot 4", "hold waypointyListBox 0 Nastavit jako aktivní", "wait 0.5", "hold waypointyListBox 0 Upravit");
             Assert.Contains("PageTitle: upravit waypoint", uprava);
             Assert.Contains("waypointJmenoTextBox: [Parkoviště]", uprava);
             t.Udelej("type waypointJmenoTextBox Brána", "type waypointPopisTextBox Vchod", "type waypointSirkaTextBox 50.0915", "bar uložit");
+            Assert.Contains("| Brána | N50° 5.490', E14° 24.060' | 1.86 km", t.Udelej("wait 0.5"));
             Waypoint_Class ulozeny = Praha.kesky.Single(k => k.gckod == "GC1BBBB").waypointy[0];
             Assert.Equal(("Brána", "Vchod"), (ulozeny.nazevwaypointu, ulozeny.popiswaypointu));
             Assert.Equal(new GeoCoordinate(50.0915, 14.401), ulozeny.souradnicewaypointu);
@@ -270,13 +275,17 @@ namespace Kompas.Tests
         [Fact]
         public void U17_SmazaniWaypointu_UlozeniANavratCileNaKesku()
         {
-            Telefon t = Telefon.Zapni("ok");
+            Telefon t = Telefon.Zapni("ok\nok");
             t.Importuj();
             t.OtevriKesku(Hrad);
-            t.Udelej("tap GPSPivot 4", "hold waypointyListBox 0 Nastavit jako aktivní", "hold waypointyListBox 0 Smazat");
+            t.Udelej("bar mapa", "tap mapa 1", "wait 0.5", "tap Smazat", "back", "wait 0.5");
+            Assert.Equal("1.81 km", t.Prvek<TextBlock>("vzdalenostTextBlock").Text);
             Assert.Equal("Cíl", Praha.kesky.Single(k => k.gckod == "GC1BBBB").waypointy.Single().nazevwaypointu);
+            t.Udelej("tap GPSPivot 4", "hold waypointyListBox 0 Nastavit jako aktivní", "wait 0.5", "hold waypointyListBox 0 Smazat");
+            Assert.Empty(Praha.kesky.Single(k => k.gckod == "GC1BBBB").waypointy);
             Assert.Equal(App.aktkeska.souradnice, App.aktkeska.aktivniwaypoint);
-            Assert.Contains("Výchozí souřadnice", t.Udelej("tap GPSPivot 0"));
+            Assert.Contains("Výchozí souřadnice", t.Udelej("tap GPSPivot 0", "wait 0.5"));
+            Assert.Equal("1.81 km", t.Prvek<TextBlock>("vzdalenostTextBlock").Text);
         }
 
         [Fact]
@@ -291,6 +300,7 @@ namespace Kompas.Tests
             Assert.DoesNotContain("pushpin [2]", mapa);
             Assert.Contains("detailyListBox: \n  [0] Hrad | GC1BBBB", t.Udelej("tap mapa 0"));
             Assert.Contains("== AktKeska ==", t.Udelej("tap detailyListBox 0"));
+            Assert.Contains("| Parkoviště | N50° 5.460', E14° 24.060' | 1.83 km", t.Udelej("wait 0.5", "tap GPSPivot 4"));
             Assert.Equal("GC1BBBB", App.aktkeska.gckod);
         }
 
@@ -300,7 +310,7 @@ namespace Kompas.Tests
             Telefon t = Telefon.Zapni();
             t.Importuj();
             t.OtevriKesku(Hrad);
-            string mapa = t.Udelej("wait 0.25", "bar mapa");
+            string mapa = t.Udelej("bar mapa");
             Assert.Contains("KeskaWaypointImage: /Images/kesky/multi.png", mapa);
             Assert.Contains("mapaUdajeTextBlock: Hrad (O:3/T:2.5)", mapa);
             Assert.Contains("centre 50.08500, 14.41000", mapa);
@@ -308,7 +318,8 @@ namespace Kompas.Tests
             Assert.Contains("mapaUdajeTextBlock: Parkoviště (Parking Area)", t.Udelej("tap mapa 1"));
             Assert.Equal(new GeoCoordinate(50.091, 14.401), App.aktkeska.aktivniwaypoint);
             Assert.Contains("centre 50.08550, 14.41050", t.Udelej("bar vycentrovat"));
-            Assert.Contains("MapPolyline of 1 points", t.Udelej("wait 0.25", "gps 50.0805 14.4205 5", "wait 0.5"));
+            Assert.Contains("pushpin [2] 50.08050, 14.42050\nMapPolygon of 361 points\nMapPolyline of 1 points", t.Udelej("gps 50.0805 14.4205 5", "wait 0.5"));
+            Assert.Contains("1.80 km", t.Udelej("tap mapa 0", "wait 0.5"));
             string letecka = t.Udelej("bar Foto-mapa");
             Assert.Contains("AerialMode", letecka);
             Assert.Contains("Mapa ulic", letecka);
