@@ -17,7 +17,7 @@ namespace Kompas
     {
         Waypoint_Class waypoint;
         bool bBylAktivnim = false;
-        String kod;
+        String kod, staryNazev, staryPopis;
 
         public PridejWaypoint()
         {
@@ -33,6 +33,9 @@ namespace Kompas
                 waypoint = App.aktkeska.waypointy.First(x => x.kodwaypointu == kod);
 
                 PageTitle.Text = "upravit waypoint";
+                // The binding writes into the waypoint itself, so Back needs what it held.
+                staryNazev = waypoint.nazevwaypointu;
+                staryPopis = waypoint.popiswaypointu;
                 LayoutRoot.DataContext = waypoint;
 
                 // Compares GeoCoordinate values, so a waypoint that sits at the same position as
@@ -185,6 +188,11 @@ namespace Kompas
             if (MessageBox.Show("vrátit se bez uložení?", "Zpět", MessageBoxButton.OKCancel) == MessageBoxResult.Cancel)
             {
                 e.Cancel = true;
+            }
+            else if (waypoint != null)
+            {
+                waypoint.nazevwaypointu = staryNazev;
+                waypoint.popiswaypointu = staryPopis;
             }
         }
     }

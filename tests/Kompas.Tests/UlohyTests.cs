@@ -258,13 +258,15 @@ namespace Kompas.Tests
         [Fact]
         public void U16_UpravaWaypointu_NazevPopisSouradniceAAktivniCil()
         {
-            Telefon t = Telefon.Zapni();
+            Telefon t = Telefon.Zapni("ok");
             t.Importuj();
             t.OtevriKesku(Hrad);
             string uprava = t.Udelej("tap GPSPivot 4", "hold waypointyListBox 0 Nastavit jako aktivní", "wait 0.5", "hold waypointyListBox 0 Upravit");
             Assert.Contains("PageTitle: upravit waypoint", uprava);
             Assert.Contains("waypointJmenoTextBox: [Parkoviště]", uprava);
-            t.Udelej("type waypointJmenoTextBox Brána", "type waypointPopisTextBox Vchod", "type waypointSirkaTextBox 50.0915", "bar uložit");
+            t.Udelej("type waypointJmenoTextBox Brána", "type waypointPopisTextBox Vchod", "back");
+            Assert.Equal(("Parkoviště", "Parkoviště u brány"), (App.aktkeska.waypointy[0].nazevwaypointu, App.aktkeska.waypointy[0].popiswaypointu));
+            t.Udelej("hold waypointyListBox 0 Upravit", "type waypointJmenoTextBox Brána", "type waypointPopisTextBox Vchod", "type waypointSirkaTextBox 50.0915", "bar uložit");
             Assert.Contains("| Brána | N50° 5.490', E14° 24.060' | 1.86 km", t.Udelej("wait 0.5"));
             Waypoint_Class ulozeny = Praha.kesky.Single(k => k.gckod == "GC1BBBB").waypointy[0];
             Assert.Equal(("Brána", "Vchod"), (ulozeny.nazevwaypointu, ulozeny.popiswaypointu));
