@@ -300,8 +300,8 @@ namespace Kompas
                         importujButton.IsEnabled = true;
                         App.aktSeznam.kesky = vyparsujGPX(e.Request.DownloadLocation.OriginalString);
                         // Parsing failed. The request leaves the transfer queue, so that the address
-                        // can be imported again; a cancelled request has left it already.
-                        if (App.aktSeznam.kesky == null) { try { BackgroundTransferService.Remove(e.Request); } catch (Exception ex) { } return; }
+                        // can be imported again.
+                        if (App.aktSeznam.kesky == null) { BackgroundTransferService.Remove(e.Request); return; }
 
                         // Each count is written only when at least one cache of that type exists.
                         // Otherwise the new list keeps its count of zero.

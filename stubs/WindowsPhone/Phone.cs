@@ -422,6 +422,8 @@ namespace Microsoft.Phone.BackgroundTransfer
             catch (Exception e)
             {
                 TransferError = cancel.IsCancellationRequested ? new Exception("The request has already been canceled") : e;
+                // A cancelled transfer has no completed response, so it keeps no good status.
+                if (cancel.IsCancellationRequested) StatusCode = 0;
             }
             Report(TransferStatus.Completed);
         }

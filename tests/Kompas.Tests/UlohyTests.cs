@@ -69,7 +69,7 @@ namespace Kompas.Tests
             Assert.Contains("stavNapisTextBlock: Stahování zrušeno", t.CekejNa("Stahování zrušeno"));
             t.Udelej("type adresaTextBox " + Server.Adresa + "prerusene.gpx", "tap importujButton");
             t.CekejNa("kB/5 kB");
-            Assert.Contains("nějaký zádrhel při parsování dat z gpx", t.Udelej("tap zrusButton", "wait 0.5"));
+            Assert.Contains("stavNapisTextBlock: Stahování zrušeno", t.Udelej("tap zrusButton", "wait 0.5"));
             Assert.False(t.Zavrena);
         }
 
