@@ -273,7 +273,7 @@ namespace Kompas
                     pozadavek.TransferStatusChanged += new EventHandler<BackgroundTransferEventArgs>(pozadavek_TransferStatusChanged);
                 }
             }
-            catch (Exception ex) { }
+            catch (Exception ex) { MessageBox.Show("nepodařilo se importovat seznam", "Ouha!", MessageBoxButton.OK); }
         }
 
         void pozadevek_TransferProgressChanged(Object sender, BackgroundTransferEventArgs e)
@@ -502,6 +502,8 @@ namespace Kompas
         {
             // An unchanged name has nothing to rename: its file stays.
             if (vybranySeznam.nazev == staryNazev) { zavriDetaily_Tap(this, null); return; }
+            // The name of another list would overwrite that list's file.
+            if (seznamy.Any(x => x != vybranySeznam && x.nazev == vybranySeznam.nazev)) { MessageBox.Show("zvolte jiný název", "Seznam s tímto názvem již existuje!", MessageBoxButton.OK); return; }
             // The renamed list is written under its new name before the old file is deleted, so a
             // failure during the delete does not lose the data.
             App.aktSeznam = vybranySeznam;

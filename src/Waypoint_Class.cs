@@ -27,6 +27,7 @@ namespace Kompas
             {
                 _typwaypointu = value;
                 NotifyPropertyChanged("typwaypointu");
+                NotifyPropertyChanged("typ_image");
             }
         }
         public String nazevwaypointu
@@ -125,11 +126,11 @@ namespace Kompas
         }
 
         /// <summary>
-        /// Unlike the cache's coordinate texts, this reads the coordinate without a null check.
+        /// Like the cache's coordinate texts, this gives "-" while no coordinate is set.
         /// </summary>
         public String souradnicewaypointu_stupneminuty
         {
-            get { return PomFce.StupneNaStupneMinuty(souradnicewaypointu.Latitude, souradnicewaypointu.Longitude); }
+            get { return (souradnicewaypointu != null) ? PomFce.StupneNaStupneMinuty(souradnicewaypointu.Latitude, souradnicewaypointu.Longitude) : "-"; }
         }
 
         /// <summary>

@@ -87,9 +87,13 @@ namespace Kompas.Tests
             Assert.False(Telefon.Existuje("kesky/praha.xml"));
             t.Udelej("quit");
 
-            string poRestartu = Telefon.Restartuj().Obrazovka;
+            t = Telefon.Restartuj();
+            string poRestartu = t.Obrazovka;
             Assert.Contains("[0] brno ", poRestartu);
             Assert.DoesNotContain("[1]", poRestartu);
+            t.Importuj("zlin");
+            Assert.Contains("Seznam s tímto názvem již existuje!", t.Udelej("hold seznamyListBox 1 Přejmenovat", "type prejmenujTextBox brno", "tap prejmenujButton"));
+            Assert.True(Telefon.Existuje("kesky/zlin.xml"));
         }
 
         [Fact]
