@@ -88,9 +88,8 @@ namespace Kompas {
             aktPoziceTextBlock.DataContext = statusTextBlock.DataContext = rychlostTextBlock.DataContext = nadmorskaVyskaTextBlock.DataContext = App.aktPozice;             
             // The menu item offers the opposite of the cache's flag, as nalezenaMenuItem_Click sets it.
             (this.ApplicationBar.MenuItems[2] as ApplicationBarMenuItem).Text = App.aktkeska.nalezena ? "označit za nenalezenou" : "označit za nalezenou";
-            //Spuštění časovače
-            if (!App.aktPozice.pozice.IsUnknown)
-                casovacUI.Start();           
+            //Spuštění časovače: a fix that comes later, also after GPS is turned on here, is shown
+            casovacUI.Start();           
         }
 
         /// <summary>
@@ -163,18 +162,17 @@ namespace Kompas {
         /// <param name="e"></param>
         void casovacUI_Tick(object sender, EventArgs e) {
             // The constructor sets the flag so that the first tick after the page opens fills in
-            // distances at once. The timer starts only when the position is known, so this never
-            // runs against an unknown position.
-            if (App.ZmenaNastala) {
+            // distances at once. Until the position is known the flag waits for the first fix.
+            if (App.ZmenaNastala && !App.aktPozice.pozice.IsUnknown) {
                 // The page-level distance and bearing are computed only when App.ZmenaNastala is
                 // set. The flag is cleared afterwards, so a tick with no change does no work.
                 App.aktkeska.vzdalenost = App.aktkeska.aktivniwaypoint.GetDistanceTo(App.aktPozice.pozice);
-                App.aktkeska.azimut = PomFce.VypoctiAzimut(App.aktkeska.aktivniwaypoint, App.aktPozice.pozice);
+                App.aktkeska.azimut = PomFce.VypoctiAzimut(App.aktPozice.pozice, App.aktkeska.aktivniwaypoint);
                 // The active-target panel may hold the cache's own coordinates, which are in no list.
                 (aktivniWaypointGrid.DataContext as Waypoint_Class).vzdalenost = App.aktkeska.vzdalenost;
                 foreach (Waypoint_Class wp in App.aktkeska.waypointy) {
                     wp.vzdalenost = wp.souradnicewaypointu.GetDistanceTo(App.aktPozice.pozice);
-                    wp.azimut = PomFce.VypoctiAzimut(wp.souradnicewaypointu, App.aktPozice.pozice);
+                    wp.azimut = PomFce.VypoctiAzimut(App.aktPozice.pozice, wp.souradnicewaypointu);
                 }
                 // Clear the flag only after every waypoint is updated, so that the next tick does
                 // not skip a half-done pass.
@@ -202,9 +200,8 @@ namespace Kompas {
             // blocks and transforms directly. Readings are shown only while the sensor reports
             // valid data.
             if (kompas.IsDataValid) {
-                // The position comes first and the waypoint second here, the reverse of the order
-                // used in casovacUI_Tick. Keep this order for the arrow unless VypoctiAzimut is
-                // changed as well.
+                // The position comes first and the waypoint second, as in casovacUI_Tick: the
+                // bearing from the user to the target.
                 double azimutKeske = PomFce.VypoctiAzimut(App.aktPozice.pozice, App.aktkeska.aktivniwaypoint);
                 float azimutSeverNaMape;
                 //Získání azimutu severu na mapě

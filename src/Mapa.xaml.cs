@@ -208,8 +208,8 @@ namespace Kompas
 
             }
 
-            // The position pushpin is added and the timer is started only once a fixed position
-            // exists. If the position is unknown, nothing is updated live.
+            // The position pushpin is added only once a fixed position exists. Without one, the
+            // timer redraws the map at the first fix.
             if (!App.aktPozice.pozice.IsUnknown)
             {
 
@@ -225,10 +225,8 @@ namespace Kompas
                     mapa.Children.Add(aktPozicePushpin);
                     pushPiny.Add(aktPozicePushpin);
                 }
-
-
-                casovacUI.Start();
             }
+            casovacUI.Start();
 
             progressIndicator.IsVisible = false;
 
@@ -269,33 +267,36 @@ namespace Kompas
             {
 
                 // Fits the view to every pushpin, which can include the current-position pushpin.
-                mapa.SetView(LocationRect.CreateLocationRect(pushPiny.Select(y => y.Location)));
+                // With none, the view stays as it is.
+                if (pushPiny.Any()) mapa.SetView(LocationRect.CreateLocationRect(pushPiny.Select(y => y.Location)));
             }
             else
             {
 
                 // In single-cache mode, the view is fitted to the current position and the active
-                // target. An unknown position goes into the rectangle as it stands.
+                // target. An unknown position is left out, so the view centres on the target.
                 mapa.SetView(LocationRect.CreateLocationRect(new GeoCoordinate[] {
                                  App.aktPozice.pozice, 
                                  App.aktkeska.aktivniwaypoint
-                             }));
+                             }.Where(x => !x.IsUnknown)));
             }
 
             progressIndicator.IsVisible = false;
         }
 
         /// <summary>
-        /// Runs every 500 ms, but only after the map was drawn with a known position.
+        /// Runs every 500 ms while the map is shown.
         /// </summary>
         private void casovacUI_Tick(object sender, EventArgs e)
         {
 
-            // Work happens only when the position source has set the shared flag. The flag is
-            // cleared last, so a change raised while this tick runs may be lost, but it is never
-            // handled twice.
-            if (App.ZmenaNastala)
+            // Work happens only when the position source has set the shared flag and the position
+            // is known. The flag is cleared last, so a change raised while this tick runs may be
+            // lost, but it is never handled twice.
+            if (App.ZmenaNastala && !App.aktPozice.pozice.IsUnknown)
             {
+                // The first fix after the map was drawn without one puts the position pushpin on it.
+                if (!mapa.Children.Contains(aktPozicePushpin)) vykresliMapu();
                 aktPozicePushpin.Location = App.aktPozice.pozice;
                 if (bSeznamKesek)
                 {
@@ -306,7 +307,7 @@ namespace Kompas
                     {
 
                         keska.vzdalenost = keska.aktivniwaypoint.GetDistanceTo(App.aktPozice.pozice);
-                        keska.azimut = PomFce.VypoctiAzimut(keska.aktivniwaypoint, App.aktPozice.pozice);
+                        keska.azimut = PomFce.VypoctiAzimut(App.aktPozice.pozice, keska.aktivniwaypoint);
 
 
                     }
@@ -314,13 +315,13 @@ namespace Kompas
                 else
                 {
                     App.aktkeska.vzdalenost = App.aktkeska.aktivniwaypoint.GetDistanceTo(App.aktPozice.pozice);
-                    App.aktkeska.azimut = PomFce.VypoctiAzimut(App.aktkeska.aktivniwaypoint, App.aktPozice.pozice);
+                    App.aktkeska.azimut = PomFce.VypoctiAzimut(App.aktPozice.pozice, App.aktkeska.aktivniwaypoint);
 
                     foreach (Waypoint_Class wpt in App.aktkeska.waypointy)
                     {
 
                         wpt.vzdalenost = wpt.souradnicewaypointu.GetDistanceTo(App.aktPozice.pozice);
-                        wpt.azimut = PomFce.VypoctiAzimut(wpt.souradnicewaypointu, App.aktPozice.pozice);
+                        wpt.azimut = PomFce.VypoctiAzimut(App.aktPozice.pozice, wpt.souradnicewaypointu);
 
 
                     }
@@ -346,6 +347,8 @@ namespace Kompas
         /// </summary>
         private void mapa_MapZoom(object sender, MapZoomEventArgs e)
         {
+            // Without a position and its accuracy there is no circle to draw.
+            if (App.aktPozice.pozice.IsUnknown || Double.IsNaN(App.aktPozice.pozice.HorizontalAccuracy)) return;
             if (!mapa.Children.Contains(kruhPresnosti))
                 mapa.Children.Add(kruhPresnosti);
 
@@ -358,8 +361,7 @@ namespace Kompas
             float doFloatu1 = MathHelper.ToRadians((float)App.aktPozice.pozice.Longitude);
 
             double radiusEarth = 6378137; // Radius of earth in Meters
-            // Angular radius in radians, that is metres divided by the Earth radius. An unknown or
-            // NaN accuracy yields NaN coordinates for the whole ring.
+            // Angular radius in radians, that is metres divided by the Earth radius.
             double radiuspresnosci = App.aktPozice.pozice.HorizontalAccuracy / radiusEarth;
             // Builds the accuracy circle as 361 points, 0 to 360 degrees inclusive, so the last
             // point repeats the first and the ring closes. Each point is the destination reached

@@ -108,6 +108,9 @@ namespace Kompas
         {
             progressIndicator.IsVisible = true;
             statusTextBlock.DataContext = App.aktPozice;
+            // Back from the cache page, which had the whole list, the found caches are hidden again.
+            if ((this.ApplicationBar.MenuItems[0] as ApplicationBarMenuItem).Text == "zobraz nalezené kešky" && App.aktSeznam.kesky == starySeznam)
+                App.aktSeznam.kesky = starySeznam.Where(x => x.nalezena == false).ToObservable();
 
             //vypočti vzdálenost
             if (!App.aktPozice.pozice.IsUnknown && App.aktPozice.pozice.Latitude != 0 && App.aktPozice.pozice.Longitude != 0)
@@ -115,7 +118,7 @@ namespace Kompas
                 foreach (Keska_Class item in App.aktSeznam.kesky)
                 {
                     item.vzdalenost = item.souradnice.GetDistanceTo(App.aktPozice.pozice);
-                    item.azimut = PomFce.VypoctiAzimut(item.souradnice, App.aktPozice.pozice);
+                    item.azimut = PomFce.VypoctiAzimut(App.aktPozice.pozice, item.souradnice);
                 }
             }
 
@@ -222,6 +225,9 @@ namespace Kompas
             {
                     //Filtrujeme kliknuti
                     App.aktkeska = App.aktSeznam.kesky.First(x => x.gckod == ((sender as ListBox).SelectedItem as Keska_Class).gckod);
+                    // The cache page saves the list, so it gets the found caches that the menu hid.
+                    if ((this.ApplicationBar.MenuItems[0] as ApplicationBarMenuItem).Text == "zobraz nalezené kešky")
+                        App.aktSeznam.kesky = starySeznam;
 
                     //zobrazí stranu o aktuální kešce
                     this.NavigationService.Navigate(new Uri("/AktKeska.xaml", UriKind.RelativeOrAbsolute));

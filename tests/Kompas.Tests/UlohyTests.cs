@@ -122,6 +122,7 @@ namespace Kompas.Tests
             Assert.Contains("seznamKesekPivot: [vše (4)] | tradiční (1) | multi (1) | unknown (1) | earth (1)", obrazovka);
             Assert.Matches(@"\[0\] Orloj .*\n\s*\[1\] Šifra .*\n\s*\[2\] Hrad .*\n\s*\[3\] Skála ", obrazovka);
             Assert.InRange(App.aktSeznam.kesky[0].vzdalenost, 770, 790);
+            Assert.InRange(App.aktSeznam.kesky[0].azimut, 0, 10);
             SeznamKesek_Class otevreny = App.aktSeznam;
             t.Udelej("back");
             t.Importuj("brno");
@@ -151,6 +152,11 @@ namespace Kompas.Tests
             Assert.Contains("Orloj", t.Udelej("bar zobraz nalezené kešky"));
             t.Udelej("bar skryj nalezené kešky", "back");
             Assert.Contains("vše (4)", t.Udelej("tap seznamyListBox 0"));
+            t.Udelej("bar skryj nalezené kešky", "tap seznamVsechKesekListBox 0", "bar označit za nalezenou");
+            Assert.Equal(4, Praha.kesky.Count);
+            string znovu = t.Udelej("back");
+            Assert.DoesNotContain("Šifra", znovu);
+            Assert.Contains("Hrad", znovu);
         }
 
         [Fact]
@@ -159,6 +165,7 @@ namespace Kompas.Tests
             Telefon t = Telefon.Zapni();
             t.Importuj();
             Assert.Contains("vzdalenostTextBlock: 1.81 km", t.OtevriKesku(Hrad) + t.Udelej("wait 0.5"));
+            Assert.InRange(App.aktkeska.azimut, 300, 315);
             Assert.Contains("velikost:\nRegular\nobtížnost:\n3\nterén:\n2.5", t.Udelej("tap GPSPivot 1"));
             Assert.Contains("listingWebBrowser: Dv&#283; zast&#225;vky.", t.Udelej("tap GPSPivot 2"));
             Assert.Contains("[0] /Images/logy/write_note.png | pepa | Write note", t.Udelej("tap GPSPivot 3"));
@@ -231,6 +238,8 @@ namespace Kompas.Tests
         {
             Telefon t = Telefon.Zapni();
             t.Importuj();
+            t.Udelej("quit");
+            t = Telefon.Restartuj();
             t.OtevriKesku(Orloj);
             string vypnuto = t.Udelej("bar Vypni GPS", "gps 50.09 14.43 5");
             Assert.Contains("statusTextBlock: GPS: vypnuta", vypnuto);
@@ -238,6 +247,8 @@ namespace Kompas.Tests
             Assert.Contains("bar: hint | výchozí | Zapni GPS", vypnuto);
             Assert.Contains("statusTextBlock: GPS: inicializace", t.Udelej("bar Zapni GPS"));
             Assert.Contains("statusTextBlock: GPS: běží... (přesnost: 5.0 m)", t.Udelej("gps 50.09 14.43 5"));
+            t.Udelej("wait 0.5");
+            Assert.Equal("724 m", t.Prvek<TextBlock>("vzdalenostTextBlock").Text);
         }
 
         [Fact]
@@ -308,6 +319,9 @@ namespace Kompas.Tests
             Assert.Contains("== AktKeska ==", t.Udelej("tap detailyListBox 0"));
             Assert.Contains("| Parkoviště | N50° 5.460', E14° 24.060' | 1.83 km", t.Udelej("wait 0.5", "tap GPSPivot 4"));
             Assert.Equal("GC1BBBB", App.aktkeska.gckod);
+            t.Udelej("quit");
+            string bezFixu = Telefon.Restartuj().Udelej("tap seznamyListBox 0", "tap seznamKesekPivot 1", "bar skryj nalezené kešky", "bar mapa");
+            Assert.Contains("centre 49.74370, 15.33860", bezFixu);
         }
 
         [Fact]
@@ -329,6 +343,12 @@ namespace Kompas.Tests
             string letecka = t.Udelej("bar Foto-mapa");
             Assert.Contains("AerialMode", letecka);
             Assert.Contains("Mapa ulic", letecka);
+            t.Udelej("quit");
+            t = Telefon.Restartuj();
+            t.OtevriKesku(Hrad);
+            Assert.Contains("centre 50.09000, 14.40000", t.Udelej("bar mapa"));
+            Assert.Contains("pushpin [2] 50.08050, 14.42050", t.Udelej("gps 50.0805 14.4205 5", "wait 0.5"));
+            Assert.InRange(App.aktkeska.azimut, 295, 320);
         }
 
         [Fact]
