@@ -380,7 +380,7 @@ namespace Kompas {
                 case "Upravit":
                     // kodwaypointu is sent in the query string for the edit page to use when
                     // finding the waypoint.
-                    NavigationService.Navigate(new Uri("/PridejWaypoint.xaml?upravit=" + (listItem.Content as Waypoint_Class).kodwaypointu.ToString(), UriKind.Relative));
+                    NavigationService.Navigate(new Uri("/PridejWaypoint.xaml?upravit=" + (listItem.Content as Waypoint_Class).kodwaypointu, UriKind.Relative));
                     break;
                 case "Smazat":
                     // The list is saved even when the user cancels. On OK, the deleted item

@@ -152,10 +152,9 @@ namespace Kompas
                         Background = new SolidColorBrush(Colors.White)
                     };
 
-                    Pushpin TPtmpPushpin = tmpPushpin;
-                    TPtmpPushpin.Tap += new EventHandler<System.Windows.Input.GestureEventArgs>(keskaPushpin_Tap);
-                    mapa.Children.Add(TPtmpPushpin);
-                    pushPiny.Add(TPtmpPushpin);
+                    tmpPushpin.Tap += new EventHandler<System.Windows.Input.GestureEventArgs>(keskaPushpin_Tap);
+                    mapa.Children.Add(tmpPushpin);
+                    pushPiny.Add(tmpPushpin);
 
 
                 }
@@ -177,10 +176,9 @@ namespace Kompas
                     Background = new SolidColorBrush(Colors.White)
                 };
 
-                Pushpin TPtmpPushpin = tmpPushpin;
-                TPtmpPushpin.Tap += new EventHandler<System.Windows.Input.GestureEventArgs>(Pushpin_Tap);
-                mapa.Children.Add(TPtmpPushpin);
-                pushPiny.Add(TPtmpPushpin);
+                tmpPushpin.Tap += new EventHandler<System.Windows.Input.GestureEventArgs>(Pushpin_Tap);
+                mapa.Children.Add(tmpPushpin);
+                pushPiny.Add(tmpPushpin);
 
 
                 foreach (Waypoint_Class wpt in App.aktkeska.waypointy)
@@ -193,14 +191,13 @@ namespace Kompas
                         Background = new SolidColorBrush(Colors.White)
                     };
 
-                    Pushpin TwptPushpin = wptPushpin;
-                    TwptPushpin.Tap += new EventHandler<System.Windows.Input.GestureEventArgs>(Pushpin_Tap);
+                    wptPushpin.Tap += new EventHandler<System.Windows.Input.GestureEventArgs>(Pushpin_Tap);
                     // Waypoints at 0,0 get a tap handler but are not placed on the map or in the
                     // pushpin list.
-                    if (TwptPushpin.Location != new GeoCoordinate(0, 0))
+                    if (wptPushpin.Location != new GeoCoordinate(0, 0))
                     {
-                        mapa.Children.Add(TwptPushpin);
-                        pushPiny.Add(TwptPushpin);
+                        mapa.Children.Add(wptPushpin);
+                        pushPiny.Add(wptPushpin);
                     }
 
                 }
