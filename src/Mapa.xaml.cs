@@ -354,8 +354,8 @@ namespace Kompas
             // Latitude and longitude are cast to float before converting to radians, which limits
             // precision to roughly seven significant digits. At the scale of an accuracy circle
             // this can shift the ring by about a metre.
-            float doFloatu = MathHelper.ToRadians((float)App.aktPozice.pozice.Latitude);
-            float doFloatu1 = MathHelper.ToRadians((float)App.aktPozice.pozice.Longitude);
+            float sirkaRad = MathHelper.ToRadians((float)App.aktPozice.pozice.Latitude);
+            float delkaRad = MathHelper.ToRadians((float)App.aktPozice.pozice.Longitude);
 
             double radiusEarth = 6378137; // Radius of earth in Meters
             // Angular radius in radians, that is metres divided by the Earth radius.
@@ -367,8 +367,8 @@ namespace Kompas
             // an angular distance of 50 / 6378137, about 7.8e-6 radians.
             for (int i = 0; i <= 360; i++)
             {
-                Double aktuLat = Math.Asin(Math.Sin(doFloatu) * Math.Cos(radiuspresnosci) + Math.Cos(doFloatu) * Math.Sin(radiuspresnosci) * Math.Cos(MathHelper.ToRadians(i)));
-                Double aktuLong = doFloatu1 + Math.Atan2(Math.Sin(MathHelper.ToRadians(i)) * Math.Sin(radiuspresnosci) * Math.Cos(doFloatu), Math.Cos(radiuspresnosci) - Math.Sin(doFloatu) * Math.Sin(aktuLat));
+                Double aktuLat = Math.Asin(Math.Sin(sirkaRad) * Math.Cos(radiuspresnosci) + Math.Cos(sirkaRad) * Math.Sin(radiuspresnosci) * Math.Cos(MathHelper.ToRadians(i)));
+                Double aktuLong = delkaRad + Math.Atan2(Math.Sin(MathHelper.ToRadians(i)) * Math.Sin(radiuspresnosci) * Math.Cos(sirkaRad), Math.Cos(radiuspresnosci) - Math.Sin(sirkaRad) * Math.Sin(aktuLat));
 
                 pozKruhu.Add(new GeoCoordinate(MathHelper.ToDegrees((float)aktuLat), MathHelper.ToDegrees((float)aktuLong)));
 
